@@ -320,7 +320,7 @@ namespace UnityEngine
     /// <summary>
     /// The host's side of the stand-in: the scene's root objects, game time, and the player loop.
     /// Each frame calls Awake on the active behaviours that have not had it, then Start, then
-    /// Update, then the invoked methods that are due, and last the destroys that are due.
+    /// the invoked methods that are due, then Update, and last the destroys that are due.
     /// </summary>
     public static class Engine
     {
@@ -372,7 +372,7 @@ namespace UnityEngine
         /// </summary>
         public static void Run(float seconds)
         {
-            long remaining = Milliseconds(seconds);
+            long remaining = Math.Max(0, Milliseconds(seconds));
             do
             {
                 long step = Math.Min(remaining, FrameMilliseconds);
@@ -394,10 +394,6 @@ namespace UnityEngine
                 behaviour.started = true;
                 Call(behaviour, "Start");
             }
-            foreach (MonoBehaviour behaviour in ActiveComponents().OfType<MonoBehaviour>().Where(b => b.started))
-            {
-                Call(behaviour, "Update");
-            }
             Invocation invocation;
             while ((invocation = invokes.Where(item => item.due <= now).OrderBy(item => item.due).FirstOrDefault()) != null)
             {
@@ -410,6 +406,10 @@ namespace UnityEngine
                     invokes.Remove(invocation);
                 }
                 Call(invocation.target, invocation.methodName);
+            }
+            foreach (MonoBehaviour behaviour in ActiveComponents().OfType<MonoBehaviour>().Where(b => b.started))
+            {
+                Call(behaviour, "Update");
             }
             foreach (KeyValuePair<Object, long> destroy in destroys.Where(item => item.Value <= now).ToList())
             {
