@@ -61,6 +61,7 @@ public class UpgradeView : MonoBehaviour
         foreach (Upgrade upgrade in allUpgradesButton.Keys)
         {  
             if(BuyableService.Instance.CanBuyUpgrade(upgrade)) {
+                allUpgradesButton[upgrade].gameObject.SetActive(true);
                 allUpgradesButton[upgrade].interactable = true;
                 canNewUpgrade = true;
             } else {
