@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Fungus;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -24,52 +24,14 @@ public class RuleTests
         service.LoadAchievements(new Achievement[0]);
     }
 
-    private static T Set<T>(T target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        return target;
-    }
-
-    private static Payment Pay(TypePayment type, int value)
-    {
-        return new Payment { Currency = new[] { new PaymentBase(type, value) } };
-    }
-
-    private static T Condition<T>() where T : IBuildingLayoutConditionBuild
-    {
-        return new GameObject(typeof(T).Name).AddComponent<T>();
-    }
-
     private static Buyable Building(string name, int cost, params BuyableEffect[] effects)
     {
-        Buyable building = ScriptableObject.CreateInstance<Buyable>();
-        building.DisplayName = name;
-        building.OriginalCost = Pay(TypePayment.WORKFORCE, cost);
-        building.Effect = effects;
-        building.RunOutput = new PaymentLevel[0];
-        return Set(building, "canBuildOnLayout", Condition<BasicBuildingCondition>());
-    }
-
-    private static BuyableEffect Effect(Operator op, TypePayment type, int value)
-    {
-        return new BuyableEffect { Op = op, Payment = new PaymentBase(type, value) };
-    }
-
-    private static Upgrade MakeUpgrade(string name, bool persistent)
-    {
-        Upgrade upgrade = ScriptableObject.CreateInstance<Upgrade>();
-        upgrade.DisplayName = name;
-        upgrade.OriginalCost = Pay(TypePayment.WORKFORCE, 0);
-        return Set(upgrade, "persistant", persistent);
+        return Scene.Building(name, BuildingCategory.HOUSE, Condition<BasicBuildingCondition>(null), cost, null, new PaymentLevel[0], effects);
     }
 
     private static Achievement MakeAchievement(BuyableConfiguration[] patterns, BuyableLevel level, int gain)
     {
-        Achievement achievement = ScriptableObject.CreateInstance<Achievement>();
-        Set(achievement, "displayName", "Combo");
-        Set(achievement, "config", patterns);
-        Set(achievement, "centerLevel", level);
-        return Set(achievement, "unlockGains", Pay(TypePayment.WORKFORCE, gain));
+        return Scene.MakeAchievement("Combo", patterns, level, Pay(TypePayment.WORKFORCE, gain));
     }
 
     [Fact]
@@ -97,8 +59,8 @@ public class RuleTests
         service.ShadowInvasion();
         Assert.Throws<CantPayException>(() => service.BuyNew(house, 1, "L0C0", BuildingLayoutElement.PLAIN));
 
-        Upgrade roads = MakeUpgrade("Roads", false);
-        Buyable school = Set(Building("School", 10), "requiredUpgrade", roads);
+        Upgrade roads = MakeUpgrade("Roads", "Roads", Pay(TypePayment.WORKFORCE, 0), false, null);
+        Buyable school = Building("School", 10).Set("requiredUpgrade", roads);
         Assert.Throws<CantPayException>(() => service.BuyNew(school, 1, "L0C1", BuildingLayoutElement.PLAIN));
         service.BuyUpgrade(roads);
         service.BuyNew(school, 1, "L0C1", BuildingLayoutElement.PLAIN);
@@ -108,9 +70,9 @@ public class RuleTests
     [Fact]
     public void BuildConditionsAcceptTheirTerrains()
     {
-        var basic = Condition<BasicBuildingCondition>();
-        var mountain = Condition<MountainOkBuildCondition>();
-        var all = Condition<AllOkBuildCondition>();
+        var basic = Condition<BasicBuildingCondition>(null);
+        var mountain = Condition<MountainOkBuildCondition>(null);
+        var all = Condition<AllOkBuildCondition>(null);
         foreach (BuildingLayoutElement terrain in System.Enum.GetValues(typeof(BuildingLayoutElement)))
         {
             Assert.Equal(terrain != BuildingLayoutElement.WATER && terrain != BuildingLayoutElement.VOLCANO, basic.CanBuild(terrain));
@@ -145,8 +107,8 @@ public class RuleTests
         Buyable library = Building("Library", 1);
         library.RunOutput = new[]
         {
-            new PaymentLevel { levelMin = 0, payment = Pay(TypePayment.INSPIRATION, 50) },
-            new PaymentLevel { levelMin = 2, payment = Pay(TypePayment.WORKFORCE, 100) },
+            Output(0, TypePayment.INSPIRATION, 50),
+            Output(2, TypePayment.WORKFORCE, 100),
         };
 
         var atTwo = service.CalculateRunOutput(new BuyableLevel { center = library, upgradeNumber = 2 });
@@ -166,8 +128,8 @@ public class RuleTests
         Buyable library = Building("Library", 1);
         library.RunOutput = new[] { new PaymentLevel { levelMin = 0, payment = new Payment { Currency = new[] { new PaymentBase(TypePayment.WORKFORCE, 100), new PaymentBase(TypePayment.INSPIRATION, 100) } } } };
         service.BuyNew(library, 2, "L0C0", BuildingLayoutElement.PLAIN);
-        Upgrade kept = MakeUpgrade("Walls", true);
-        Upgrade dropped = MakeUpgrade("Roads", false);
+        Upgrade kept = MakeUpgrade("Walls", "Walls", Pay(TypePayment.WORKFORCE, 0), true, null);
+        Upgrade dropped = MakeUpgrade("Roads", "Roads", Pay(TypePayment.WORKFORCE, 0), false, null);
         service.BuyUpgrade(kept);
         service.BuyUpgrade(dropped);
 
