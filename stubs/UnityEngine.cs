@@ -151,6 +151,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Destroys a GameObject with its children at the end of the frame, t seconds from now.
+        /// </summary>
         public static void Destroy(Object obj, float t = 0f)
         {
             Engine.DestroyLater(obj, t);
@@ -343,17 +346,12 @@ namespace UnityEngine
         /// <summary>
         /// The length of one frame of game time.
         /// </summary>
-        public const long FrameMilliseconds = 100;
+        private const long FrameMilliseconds = 100;
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, long>> destroys = new List<KeyValuePair<Object, long>>();
         private static long now;
-
-        /// <summary>
-        /// Game time in seconds since the scene was made.
-        /// </summary>
-        public static float time => now / 1000f;
 
         /// <summary>
         /// Empties the scene, so that the host can build a new one.
@@ -414,7 +412,7 @@ namespace UnityEngine
             foreach (KeyValuePair<Object, long> destroy in destroys.Where(item => item.Value <= now).ToList())
             {
                 destroys.Remove(destroy);
-                GameObject gameObject = destroy.Key as GameObject ?? ((Component)destroy.Key).gameObject;
+                GameObject gameObject = (GameObject)destroy.Key;
                 gameObject.transform.Detach();
                 invokes.RemoveAll(item => !InScene(item.target.gameObject));
             }
