@@ -239,13 +239,15 @@ public class CityView : MonoBehaviour {
     }
 
     /// <summary>
+    /// The layout is looked up first, so one that is not found leaves the old view in place.
     /// The old view is destroyed at the end of the frame, and the replacement is registered
     /// straight away.
     /// </summary>
     public void SetCityLayout(CityLayoutEnum cityLayout)
     {
+        MainPanelView layout = CityService.Instance.FindStandardCityViewFromLayout(cityLayout, cityLayouts);
         GameObject old = CityService.Instance.GetStandardCityView().gameObject;
         Destroy(old, 0f);
-        InstanciateNewLayout(CityService.Instance.FindStandardCityViewFromLayout(cityLayout, cityLayouts));
+        InstanciateNewLayout(layout);
     }
 }

@@ -208,8 +208,10 @@ public class JobTests : IDisposable
         Assert.Contains("City(Clone)", Play("layout DEFAULT"));
         Assert.Contains("Warning: The Key DEFAULT", output.ToString());
 
-        Play("layout LOS_ATHSHE");
+        screen = Play("layout LOS_ATHSHE");
         Assert.Contains("Error: The Key LOS_ATHSHE", output.ToString());
         Assert.Contains("KeyNotFoundException", output.ToString());
+        Assert.Contains("City(Clone)", screen);
+        Assert.Contains("Popup", Play("wait 1", "click L0C0"));
     }
 }
