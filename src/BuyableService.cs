@@ -553,9 +553,9 @@ public sealed class BuyableService
     public void ApplyEffect()
     {
         long workforceAdd = 0;
-        long workforceMul = 1;
+        double workforceMul = 1;
         long inspirationAdd = 0;
-        long inspirationMul = 1;
+        double inspirationMul = 1;
         
         foreach (BuyableOnGrid item in buyableCityView)
         {
@@ -572,7 +572,7 @@ public sealed class BuyableService
                                     workforceAdd += aEffect.Payment.currencyValue * item.upgradeNumber;
                                     break;
                                 case Operator.MULTIPLY:
-                                    workforceMul *= aEffect.Payment.currencyValue * item.upgradeNumber / 100; // Multiply the value by the number of upgrade. And devide it by 100 if the percentage is used. 
+                                    workforceMul *= aEffect.Payment.currencyValue * item.upgradeNumber / 100d; // Multiply the value by the number of upgrade. And devide it by 100 if the percentage is used. 
                                     break;
                             }
                             break;
@@ -584,7 +584,7 @@ public sealed class BuyableService
                                     inspirationAdd += aEffect.Payment.currencyValue * item.upgradeNumber;
                                     break;
                                 case Operator.MULTIPLY:
-                                    inspirationMul *= aEffect.Payment.currencyValue * item.upgradeNumber / 100; // Multiply the value by the number of upgrade. And devide it by 100 if the percentage is used. 
+                                    inspirationMul *= aEffect.Payment.currencyValue * item.upgradeNumber / 100d; // Multiply the value by the number of upgrade. And devide it by 100 if the percentage is used. 
                                     break;
                             }
                             break;
@@ -595,8 +595,8 @@ public sealed class BuyableService
                 Debug.Log("Building shadowed do not earn anything");
             }
         }
-        resurrection.SetPlayerValue(TypePayment.WORKFORCE, resurrection.GetPlayerValue(TypePayment.WORKFORCE) + workforceAdd * workforceMul);
-        resurrection.SetPlayerValue(TypePayment.INSPIRATION, resurrection.GetPlayerValue(TypePayment.INSPIRATION) + inspirationAdd * inspirationMul);
+        resurrection.SetPlayerValue(TypePayment.WORKFORCE, resurrection.GetPlayerValue(TypePayment.WORKFORCE) + (long)(workforceAdd * workforceMul));
+        resurrection.SetPlayerValue(TypePayment.INSPIRATION, resurrection.GetPlayerValue(TypePayment.INSPIRATION) + (long)(inspirationAdd * inspirationMul));
     }
 
     /// <summary>

@@ -99,6 +99,11 @@ public class RuleTests
         service.ApplyEffect();
         Assert.Equal(workforce + 12, resurrection.GetPlayerValue(TypePayment.WORKFORCE));
         Assert.Equal(2, resurrection.GetPlayerValue(TypePayment.INSPIRATION));
+
+        Buyable fair = Building("Fair", 1, Effect(Operator.ADD, TypePayment.INSPIRATION, 4), Effect(Operator.MULTIPLY, TypePayment.INSPIRATION, 50));
+        service.BuyNew(fair, 1, "L4C4", BuildingLayoutElement.PLAIN);
+        service.ApplyEffect();
+        Assert.Equal(2 + 4 / 2, resurrection.GetPlayerValue(TypePayment.INSPIRATION));
     }
 
     [Fact]
