@@ -116,7 +116,7 @@ public sealed class BuyableService
     
     internal List<Achievement> GetAllNewAchievements()
     {
-        var achievementTmp = achievementsUnlocked;
+        var achievementTmp = new List<Achievement>(achievementsUnlocked);
         achievementTmp.RemoveAll(item => resurrection.getPreviousAchievement().Contains(item));
         return achievementTmp;
     }
