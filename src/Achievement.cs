@@ -23,20 +23,20 @@ public class Achievement : ScriptableObject
     /// </summary>
     public void RunConfiguration(BuyableConfiguration newConfig, BuyableLevel newLevel)
     {
-        bool cool = false;
+        bool matched = false;
         foreach (var item in config)
         {
             if(item.Equals(newConfig))
             {
-                cool = true;
+                matched = true;
             }
         }
         // An empty pattern list means only the center level requirement decides.
         if (config.Length == 0)
         {
-            cool = true;
+            matched = true;
         }
-        if(cool)
+        if(matched)
         {
             if(centerLevel.Achieve(newLevel))
             {
