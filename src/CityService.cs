@@ -17,7 +17,7 @@ public sealed class CityService
         return standardCityView;
     }
 
-    public void SetStandartCityView(MainPanelView standardView)
+    public void SetStandardCityView(MainPanelView standardView)
     {
         this.standardCityView = standardView;
     }

@@ -47,13 +47,13 @@ public class CityView : MonoBehaviour {
     /// zone.
     /// </summary>
     private void InstanciateNewLayout(MainPanelView layout) {
-        GameObject newStandaradCityView = Instantiate(layout.gameObject, firstSiblingOfCityView.parent, false);
-        newStandaradCityView.transform.SetAsFirstSibling();
-        newStandaradCityView.transform.right = new Vector3(0, 0, 0);
+        GameObject newStandardCityView = Instantiate(layout.gameObject, firstSiblingOfCityView.parent, false);
+        newStandardCityView.transform.SetAsFirstSibling();
+        newStandardCityView.transform.right = new Vector3(0, 0, 0);
         // The new view has to be registered before any zone is shown, because CreateNewZone and
         // CancelNewZone toggle the registered view.
-        CityService.Instance.SetStandartCityView(newStandaradCityView.GetComponent<MainPanelView>());
-        buttonZone = newStandaradCityView.GetComponentsInChildren<Button>();
+        CityService.Instance.SetStandardCityView(newStandardCityView.GetComponent<MainPanelView>());
+        buttonZone = newStandardCityView.GetComponentsInChildren<Button>();
         parent = firstSiblingOfCityView.parent; ;
         foreach (Button item in buttonZone)
         {
