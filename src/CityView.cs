@@ -54,7 +54,7 @@ public class CityView : MonoBehaviour {
         // CancelNewZone toggle the registered view.
         CityService.Instance.SetStandardCityView(newStandardCityView.GetComponent<MainPanelView>());
         buttonZone = newStandardCityView.GetComponentsInChildren<Button>();
-        parent = firstSiblingOfCityView.parent; ;
+        parent = firstSiblingOfCityView.parent;
         foreach (Button item in buttonZone)
         {
             ReinitZoneButton(item);
