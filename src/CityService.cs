@@ -50,7 +50,7 @@ public sealed class CityService
         } else
         {
             Debug.LogError("The Key " + cityLayout + " has not been found in the list of cityLayouts for the level " + (value + 1));
-            throw new System.Collections.Generic.KeyNotFoundException();
+            throw new KeyNotFoundException();
         }
     }
 
