@@ -30,7 +30,7 @@ public interface IBuyable {
     
     Sprite Sprite{ get; set; }
     /// <summary>
-    /// Not called in this code. Placement goes through BuyableService.IsBuyable.
+    /// BuyableService.IsBuyable and CanBuyNew call this to check the terrain of a zone.
     /// </summary>
     bool CanBuildOnLayout(BuildingLayoutElement layoutElement);
 
